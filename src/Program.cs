@@ -9,9 +9,12 @@ namespace BC_Health_checker
         {
             // Set the width first so the buffer width below is never narrower than the window; the
             // banner star lines are sized from the buffer width.
-            Console.WindowWidth = 90;
-            Console.BufferWidth = 90;
-            Console.WindowHeight = 50;
+            if (OperatingSystem.IsWindows())
+            {
+                Console.WindowWidth = 90;
+                Console.BufferWidth = 90;
+                Console.WindowHeight = 50;
+            }
 
             ConsolePrinter.MessageBox("Welcome to Ixtaren Consult Health Check!\nI will now test your connection to the internet... please wait...", ConsoleColor.Green);
 

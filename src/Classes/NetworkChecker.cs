@@ -130,10 +130,6 @@ namespace BC_Health_checker.Classes
 
                 IPv4InterfaceStatistics ipStats = adapter.GetIPv4Statistics();
 
-                // Throws when the adapter has no unicast address; the value itself is never used
-                // below.
-                UnicastIPAddressInformation firstUniCast = properties.UnicastAddresses[index];
-
                 Console.WriteLine();
                 Console.WriteLine(adapter.Description);
 
@@ -153,13 +149,19 @@ namespace BC_Health_checker.Classes
 
                 Console.WriteLine("  DNS suffix .............................. : {0}", properties.DnsSuffix);
                 Console.WriteLine("  DNS enabled ............................. : {0}", properties.IsDnsEnabled);
-                Console.WriteLine("  Dynamically configured DNS .............. : {0}", properties.IsDynamicDnsEnabled);
+                if (OperatingSystem.IsWindows())
+                {
+                    Console.WriteLine("  Dynamically configured DNS .............. : {0}", properties.IsDynamicDnsEnabled);
+                }
 
                 Console.WriteLine("  Index ................................... : {0}", ipInterfaceProperties.Index);
                 Console.WriteLine("  MTU ..................................... : {0}", ipInterfaceProperties.Mtu);
-                Console.WriteLine("  APIPA active ............................ : {0}", ipInterfaceProperties.IsAutomaticPrivateAddressingActive);
-                Console.WriteLine("  APIPA enabled ........................... : {0}", ipInterfaceProperties.IsAutomaticPrivateAddressingEnabled);
-                Console.WriteLine("  DHCP enabled ............................ : {0}", ipInterfaceProperties.IsDhcpEnabled);
+                if (OperatingSystem.IsWindows())
+                {
+                    Console.WriteLine("  APIPA active ............................ : {0}", ipInterfaceProperties.IsAutomaticPrivateAddressingActive);
+                    Console.WriteLine("  APIPA enabled ........................... : {0}", ipInterfaceProperties.IsAutomaticPrivateAddressingEnabled);
+                    Console.WriteLine("  DHCP enabled ............................ : {0}", ipInterfaceProperties.IsDhcpEnabled);
+                }
                 Console.WriteLine("  Forwarding enabled ...................... : {0}", ipInterfaceProperties.IsForwardingEnabled);
 
                 UnicastIPAddressInformationCollection uniCastIpAddressInformationCollection = properties.UnicastAddresses;
