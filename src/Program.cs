@@ -16,6 +16,11 @@ namespace BC_Health_checker
                 Console.WindowHeight = 50;
             }
 
+            if (args.Length > 0)
+            {
+                NetworkChecker.internet_address = args[0];
+            }
+
             ConsolePrinter.MessageBox("Welcome to Ixtaren Consult Health Check!\nI will now test your connection to the internet... please wait...", ConsoleColor.Green);
 
             NetworkChecker.DisplayNicConfiguration();

@@ -13,12 +13,14 @@ namespace BC_Health_checker.Classes
     {
         static bool mismatch_addr;
         static bool gateway_status;
+        // The address the internet check pings; the program's first argument replaces it.
+        public static string internet_address = "8.8.8.8";
 
         public static void Can_I_ping()
         {
             
             Ping pingSender = new Ping();
-            string address = "8.8.8.8";
+            string address = internet_address;
             PingReply  reply = null;
             bool workingping = true;
 
