@@ -4,8 +4,8 @@
 # the machine). Two network namespaces joined by a veth pair; needs root and iproute2's ip.
 #
 # stubs/lan.sh SCENARIO COMMAND [ARGS...]
-# SCENARIO: healthy, no-dns, gateway-down, wrong-subnet or no-nic. COMMAND runs inside the PC,
-# with LAN_SCENARIO set to SCENARIO, and its exit code is returned.
+# SCENARIO: healthy, no-dns, gateway-down, wrong-subnet, no-nic or second-gateway-down. COMMAND
+# runs inside the PC, with LAN_SCENARIO set to SCENARIO, and its exit code is returned.
 set -u
 scenario=$1
 shift
@@ -20,7 +20,7 @@ remove_lan()
 }
 
 case $scenario in
-    healthy|no-dns|gateway-down|wrong-subnet|no-nic) ;;
+    healthy|no-dns|gateway-down|wrong-subnet|no-nic|second-gateway-down) ;;
     *) echo "lan.sh: unknown scenario $scenario" >&2; exit 2 ;;
 esac
 
@@ -48,10 +48,19 @@ then
     else
         ip -n $pc route add default via 10.200.0.1
     fi
+    if [ $scenario = second-gateway-down ]
+    then
+        # A second adapter, listed after eth0, whose gateway nothing answers (a VPN that is down).
+        ip link add eth1 netns $pc type veth peer name eth1 netns $router
+        ip -n $router link set eth1 up
+        ip -n $pc addr add 10.210.0.2/24 dev eth1
+        ip -n $pc link set eth1 up
+        ip -n $pc route add default via 10.210.0.1 metric 200
+    fi
     # A fresh veth reports Down for a moment, and the program reads that status.
     for i in $(seq 50)
     do
-        ip -n $pc link show eth0 | grep -q 'state UP' && break
+        ip -n $pc link show | grep -q 'state [A-Z]*DOWN' || break
         sleep 0.1
     done
 fi

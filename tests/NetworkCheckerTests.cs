@@ -84,5 +84,15 @@ namespace BC_Health_checker.Tests
             Assert.Contains("No physical NIC is turned on?", output);
             Assert.DoesNotContain("Gateway is not reachable.", output);
         }
+
+        [Fact, Trait("Category", "second-gateway-down")]
+        public void Silent_gateway_of_a_later_adapter_does_not_undo_the_answering_one()
+        {
+            string output = Check("second-gateway-down", "10.200.0.1");
+
+            Assert.Matches(@"Gateway Addresses \.+ : 10\.210\.0\.1\n  IP within Gateway Subnet\.+ : True\n  Gateway Online \.+ : Fail\n", output);
+            Assert.DoesNotContain("Gateway is not reachable.", output);
+            Assert.Contains("There seems to be no problem with your internet connection.", output);
+        }
     }
 }

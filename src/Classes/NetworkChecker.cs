@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Net;    // For Dns and IPAddress
 using System.Net.NetworkInformation; // For Ping classes
+using System.Net.Sockets; // For AddressFamily
 
 // Get information about the status of nics
 //
@@ -19,7 +21,7 @@ namespace BC_Health_checker.Classes
         public static void Can_I_ping()
         {
             
-            Ping pingSender = new Ping();
+            using Ping pingSender = new Ping();
             string address = internet_address;
             PingReply  reply = null;
             bool workingping = true;
@@ -110,6 +112,8 @@ namespace BC_Health_checker.Classes
             Console.ResetColor();
 
             int nic_is_on = 0;
+            // Set once any adapter's gateway answers, whatever the adapters after it report.
+            bool gateway_answered = false;
 
             NetworkInterface[] nics = NetworkInterface.GetAllNetworkInterfaces();
 
@@ -128,7 +132,15 @@ namespace BC_Health_checker.Classes
 
                 int index = 0;
                 IPInterfaceProperties properties = adapter.GetIPProperties();
-                IPv4InterfaceProperties ipInterfaceProperties = properties.GetIPv4Properties();
+                IPv4InterfaceProperties ipInterfaceProperties = null;
+                try
+                {
+                    ipInterfaceProperties = properties.GetIPv4Properties();
+                }
+                catch (NetworkInformationException)
+                {
+                    // An adapter without IPv4, such as an IPv6 tunnel, has no IPv4 properties to show.
+                }
 
                 IPv4InterfaceStatistics ipStats = adapter.GetIPv4Statistics();
 
@@ -156,15 +168,15 @@ namespace BC_Health_checker.Classes
                     Console.WriteLine("  Dynamically configured DNS .............. : {0}", properties.IsDynamicDnsEnabled);
                 }
 
-                Console.WriteLine("  Index ................................... : {0}", ipInterfaceProperties.Index);
-                Console.WriteLine("  MTU ..................................... : {0}", ipInterfaceProperties.Mtu);
+                Console.WriteLine("  Index ................................... : {0}", ipInterfaceProperties?.Index);
+                Console.WriteLine("  MTU ..................................... : {0}", ipInterfaceProperties?.Mtu);
                 if (OperatingSystem.IsWindows())
                 {
-                    Console.WriteLine("  APIPA active ............................ : {0}", ipInterfaceProperties.IsAutomaticPrivateAddressingActive);
-                    Console.WriteLine("  APIPA enabled ........................... : {0}", ipInterfaceProperties.IsAutomaticPrivateAddressingEnabled);
-                    Console.WriteLine("  DHCP enabled ............................ : {0}", ipInterfaceProperties.IsDhcpEnabled);
+                    Console.WriteLine("  APIPA active ............................ : {0}", ipInterfaceProperties?.IsAutomaticPrivateAddressingActive);
+                    Console.WriteLine("  APIPA enabled ........................... : {0}", ipInterfaceProperties?.IsAutomaticPrivateAddressingEnabled);
+                    Console.WriteLine("  DHCP enabled ............................ : {0}", ipInterfaceProperties?.IsDhcpEnabled);
                 }
-                Console.WriteLine("  Forwarding enabled ...................... : {0}", ipInterfaceProperties.IsForwardingEnabled);
+                Console.WriteLine("  Forwarding enabled ...................... : {0}", ipInterfaceProperties?.IsForwardingEnabled);
 
                 UnicastIPAddressInformationCollection uniCastIpAddressInformationCollection = properties.UnicastAddresses;
                 GatewayIPAddressInformationCollection gateways = properties.GatewayAddresses;
@@ -178,7 +190,7 @@ namespace BC_Health_checker.Classes
                     {
                         Console.WriteLine("  IPv6 Addresses .......................... : {0}", ipaddr_string);
                     }
-                    else if (ipaddr_string.StartsWith("169"))
+                    else if (ipaddr_string.StartsWith("169.254."))
                     {
                         Console.WriteLine("  APIPA Addresses ......................... : {0}", ipaddr_string);
                     }
@@ -199,10 +211,10 @@ namespace BC_Health_checker.Classes
 
                 if (gateways.Count > 0)
                 {
-                    Ping pingSender = new Ping();
+                    using Ping pingSender = new Ping();
 
-                    // Only the first gateway is shown, compared and pinged.
-                    string gw_address = gateways[0].Address.ToString();
+                    // Only the first IPv4 gateway, else the first gateway, is shown, compared and pinged.
+                    string gw_address = (gateways.FirstOrDefault(gw => gw.Address.AddressFamily == AddressFamily.InterNetwork) ?? gateways[0]).Address.ToString();
 
                     Console.WriteLine("  Gateway Addresses ....................... : {0}", gw_address);
                     saved_gateway = gw_address;
@@ -217,7 +229,8 @@ namespace BC_Health_checker.Classes
                     PingReply reply = null;
                     bool workinggw = true;
                     // Stores the subnet result, not a mismatch: true means the address lies in the
-                    // gateway subnet. Only the last adapter with a gateway decides both flags.
+                    // gateway subnet. The last adapter with a gateway decides both flags, unless an
+                    // earlier gateway answered.
                     mismatch_addr = same_subnet;
                     gateway_status = true;
 
@@ -244,6 +257,7 @@ namespace BC_Health_checker.Classes
                         workinggw = false;
                         gateway_status = false;
                     }
+                    gateway_answered = gateway_answered || workinggw;
                     
                     
                     Console.ForegroundColor = workinggw ? ConsoleColor.Green : ConsoleColor.Red;
@@ -256,6 +270,7 @@ namespace BC_Health_checker.Classes
             }
 
             Console.WriteLine();
+            gateway_status = gateway_status || gateway_answered;
 
             // Needs two adapters up, because the loopback adapter usually reports Up too; a single
             // Up adapter is taken to mean no physical one is on.
@@ -282,8 +297,8 @@ namespace BC_Health_checker.Classes
             }
             else
             {
-                // Internet and DNS tests run only when at least two adapters are up and the last
-                // gateway answered.
+                // Internet and DNS tests run only when at least two adapters are up and a gateway
+                // answered.
                 Can_I_ping();
             }
 
