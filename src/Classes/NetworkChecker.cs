@@ -13,7 +13,7 @@ namespace BC_Health_checker.Classes
 {
     class NetworkChecker
     {
-        static bool mismatch_addr;
+        static bool ip_in_gateway_subnet;
         static bool gateway_status;
         // The address the internet check pings; the program's first argument replaces it.
         public static string internet_address = "8.8.8.8";
@@ -228,10 +228,9 @@ namespace BC_Health_checker.Classes
 
                     PingReply reply = null;
                     bool workinggw = true;
-                    // Stores the subnet result, not a mismatch: true means the address lies in the
-                    // gateway subnet. The last adapter with a gateway decides both flags, unless an
-                    // earlier gateway answered.
-                    mismatch_addr = same_subnet;
+                    // The last adapter with a gateway decides both flags, unless an earlier gateway
+                    // answered.
+                    ip_in_gateway_subnet = same_subnet;
                     gateway_status = true;
 
                     try
@@ -246,7 +245,7 @@ namespace BC_Health_checker.Classes
                         workinggw = false;
                         // A thrown ping counts as a subnet mismatch as well, so the final message
                         // then blames the IP configuration.
-                        mismatch_addr = false;
+                        ip_in_gateway_subnet = false;
                         gateway_status = false;
                     }
 
@@ -283,7 +282,7 @@ namespace BC_Health_checker.Classes
             else if (nic_is_on >= 2 && ! gateway_status)
             {
                 string message = "Gateway is not reachable.\n";
-                if (!mismatch_addr)
+                if (!ip_in_gateway_subnet)
                 {
                     message += "Your IP does not match your gateways subnet?\nPlease check your IP configuration";
                 }
