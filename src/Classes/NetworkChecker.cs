@@ -22,14 +22,13 @@ namespace BC_Health_checker.Classes
         {
             
             using Ping pingSender = new Ping();
-            string address = internet_address;
             PingReply  reply = null;
             bool workingping = true;
 
             try
             {
                 // Send the ping and wait for the response.
-                reply = pingSender.Send(address);
+                reply = pingSender.Send(internet_address);
             }
             catch      // Discarding the exception
             {
@@ -130,7 +129,6 @@ namespace BC_Health_checker.Classes
                 string saved_subnet = "";
                 string saved_gateway = "";
 
-                int index = 0;
                 IPInterfaceProperties properties = adapter.GetIPProperties();
                 IPv4InterfaceProperties ipInterfaceProperties = null;
                 try
@@ -264,7 +262,6 @@ namespace BC_Health_checker.Classes
                     Console.WriteLine("  Gateway Online .......................... : {0}", reply_statement );
                     Console.ResetColor();
                 }
-                index++;
                 Console.WriteLine();
             }
 
